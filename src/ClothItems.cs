@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ClothItems : ScriptableObject {
+	public GameObject[] ChainSawModels;
+	public GameObject[] ParachuteModels;
+}
