@@ -187,7 +187,7 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
-		internal float resumeAt;
+		internal int resumeFrame;
 	}
 
 	public class WaitForSeconds
@@ -224,7 +224,7 @@ namespace UnityEngine
 			{
 				if (!coroutine.owner.gameObject.activeInHierarchy)
 					coroutines.Remove(coroutine);
-				else if (Time.time >= coroutine.resumeAt)
+				else if (frame >= coroutine.resumeFrame)
 				{
 					coroutines.Remove(coroutine);
 					Step(coroutine);
@@ -236,7 +236,9 @@ namespace UnityEngine
 		{
 			if (!coroutine.routine.MoveNext())
 				return;
-			coroutine.resumeAt = Time.time + (coroutine.routine.Current is WaitForSeconds wait ? wait.seconds : 0);
+			// Waits are counted in whole frames; decimal keeps a float's seven digits, so 0.05 s is 3.
+			var seconds = coroutine.routine.Current is WaitForSeconds wait ? wait.seconds : 0;
+			coroutine.resumeFrame = frame + (int)Math.Ceiling((decimal)seconds * 60);
 			coroutines.Add(coroutine);
 		}
 
@@ -282,7 +284,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime => 1f / 60;
-		public static float time => Engine.frame / 60f;
 	}
 
 	public enum KeyCode { T }
