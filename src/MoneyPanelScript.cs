@@ -18,17 +18,19 @@ public class MoneyPanelScript : MonoBehaviour {
 		MoneyText.text = SaveSystem.GetInt("momo").ToString();
 		XpText.text = SaveSystem.GetInt("xp").ToString();
 	}
-	// Money is kept under "momo", the key that the old save carries over. x is passed as 0.
-	public static void AddMoney(int amount, int x)
+	static void Add(string key, int amount)
 	{
-		SaveSystem.SetInt("momo", SaveSystem.GetInt("momo") + amount);
+		SaveSystem.SetInt(key, SaveSystem.GetInt(key) + amount);
 		if (instance)
 			instance.Refresh();
 	}
+	// Money is kept under "momo", the key that the old save carries over. x is passed as 0.
+	public static void AddMoney(int amount, int x)
+	{
+		Add("momo", amount);
+	}
 	public static void AddXp(int amount, int x)
 	{
-		SaveSystem.SetInt("xp", SaveSystem.GetInt("xp") + amount);
-		if (instance)
-			instance.Refresh();
+		Add("xp", amount);
 	}
 }
