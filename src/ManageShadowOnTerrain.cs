@@ -116,7 +116,7 @@ public class ManageShadowOnTerrain : MonoBehaviour {
 		{
 			Texture2D lmtex = lightmaps[instance.terrain.lightmapIndex].lightmapColor;
 			texture = new Texture2D(lmtex.width, lmtex.height,lmtex.format, true);
-			Graphics.CopyTexture(lmtex, texture);
+			texture.SetPixels(lmtex.GetPixels());
 		}
 		// Lightmap pixels per world unit. A 1024-pixel lightmap over a 512-unit terrain gives 2.
 		float ws = texture.width / terrain.terrainData.size.x;

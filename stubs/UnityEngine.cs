@@ -548,13 +548,10 @@ namespace UnityEngine
 		int Index(int x, int y) => Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1);
 		public Color GetPixel(int x, int y) => pixels[Index(x, y)];
 		public void SetPixel(int x, int y, Color color) => pixels[Index(x, y)] = color;
+		public Color[] GetPixels() => (Color[])pixels.Clone();
+		public void SetPixels(Color[] colors) => Array.Copy(colors, pixels, pixels.Length);
 		// No GPU to upload to: the pixels are already in place.
 		public void Apply() { }
-	}
-
-	public static class Graphics
-	{
-		public static void CopyTexture(Texture2D src, Texture2D dst) => Array.Copy(src.pixels, dst.pixels, dst.pixels.Length);
 	}
 
 	public class LightmapData
