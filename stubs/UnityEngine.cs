@@ -533,7 +533,7 @@ namespace UnityEngine
 
 	public class Texture2D : Object
 	{
-		internal readonly Color[] pixels;
+		readonly Color[] pixels;
 		public readonly int width, height;
 		public readonly TextureFormat format;
 
