@@ -97,7 +97,6 @@ public static class Host
 		var land = Make("Terrain");
 		land.transform.position = new Vector3(-50, 0, -50);
 		var data = new TerrainData { size = new Vector3(100, 50, 100) };
-		data.treePrototypes = new[] { new TreePrototype { prefab = Make("Pine", prefabs) }, new TreePrototype { prefab = Make("Oak", prefabs) } };
 		var trees = new TreeInstance[4];
 		var treeScripts = new TreeScript[4];
 		for (int i = 0; i < 4; i++)

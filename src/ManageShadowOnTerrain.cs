@@ -27,12 +27,10 @@ public class ManageShadowOnTerrain : MonoBehaviour {
 		// id indexes terrainData.treeInstances. TreeMeshes and TreeMaterials must be parallel to
 		// treePrototypes.
 		TreeInstance ti = tdata.treeInstances[id];
-		GameObject tto = tdata.treePrototypes[ti.prototypeIndex].prefab;
 		mf.sharedMesh = instance.TreeMeshes[ti.prototypeIndex];
-		var mat = instance.TreeMaterials[ti.prototypeIndex];
 		// Reading mr.material creates a per-renderer copy, so the tint applies only to this
 		// object.
-		mr.material = mat;
+		mr.material = instance.TreeMaterials[ti.prototypeIndex];
 		// The tint is the tree's own colour darkened by 10%.
 		Color color = ti.color;
 		color.r*=0.9f;
@@ -90,7 +88,6 @@ public class ManageShadowOnTerrain : MonoBehaviour {
 	{
 		// Deletes that arrive within the short wait are batched into one treeInstances write.
 		yield return new WaitForSeconds(0.05f);
-		Terrain terran = Terrain.activeTerrain;
 		TerrainData data = instance.terrain.terrainData;
 		TreeInstance[] treei = data.treeInstances;
 		for (int i=0;i < HideTree.Count;i++)

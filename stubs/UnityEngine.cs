@@ -499,19 +499,16 @@ namespace UnityEngine
 
 	public class Terrain : Behaviour
 	{
-		public static Terrain activeTerrain;
 		public TerrainData terrainData;
 		public int lightmapIndex;
 
 		public Vector3 GetPosition() => transform.position;
-		void Awake() => activeTerrain = this;
 	}
 
 	public class TerrainData : Object
 	{
 		TreeInstance[] trees = new TreeInstance[0];
 		public Vector3 size;
-		public TreePrototype[] treePrototypes;
 
 		public TreeInstance[] treeInstances { get => (TreeInstance[])trees.Clone(); set => trees = value; }
 		public int treeInstanceCount => trees.Length;
@@ -522,11 +519,6 @@ namespace UnityEngine
 		public Vector3 position;
 		public Color color;
 		public int prototypeIndex;
-	}
-
-	public class TreePrototype
-	{
-		public GameObject prefab;
 	}
 
 	public enum TextureFormat { RGBA32 }
