@@ -78,30 +78,30 @@ public class ManageShadowOnTerrain : MonoBehaviour {
 		{
 			instance.HideTree.Add(id);
 			// Only one batch coroutine runs at a time. Later ids join HideTree until it ends.
-			if (instance.waitc == null)
-				instance.waitc = instance.StartCoroutine(instance.Wait());
+			if (instance.hideTreesRoutine == null)
+				instance.hideTreesRoutine = instance.StartCoroutine(instance.HideTrees());
 		}
 	}
-	Coroutine waitc;
-	Coroutine waitc2;
-	IEnumerator Wait()
+	Coroutine hideTreesRoutine;
+	Coroutine removeShadowsRoutine;
+	IEnumerator HideTrees()
 	{
 		// Deletes that arrive within the short wait are batched into one treeInstances write.
 		yield return new WaitForSeconds(0.05f);
 		TerrainData data = instance.terrain.terrainData;
-		TreeInstance[] treei = data.treeInstances;
+		TreeInstance[] trees = data.treeInstances;
 		for (int i=0;i < HideTree.Count;i++)
 		{
 			// Trees are hidden by sinking them 200 units rather than removed, so instance indices
 			// stay valid as ids.
-			treei[HideTree[i]].position += Vector3.down * 200;
+			trees[HideTree[i]].position += Vector3.down * 200;
 		}
-		data.treeInstances = treei;
+		data.treeInstances = trees;
 		instance.terrain.terrainData = data;
 		HideTree.Clear();
-		waitc = null;
+		hideTreesRoutine = null;
 	}
-	IEnumerator Wait2()
+	IEnumerator RemoveShadows()
 	{
 		yield return new WaitForSeconds(0.5f);
 		LightmapData[] lightmaps;
@@ -124,35 +124,35 @@ public class ManageShadowOnTerrain : MonoBehaviour {
 		for (int r=0;r<PolyChecks.Count;r++)
 		{
 			var poly = PolyChecks[r];
-			float x_ = poly[0].x;
-			float y_ = poly[0].z;
-			float _x = x_;
-			float _y = y_;
+			float minX = poly[0].x;
+			float minZ = poly[0].z;
+			float maxX = minX;
+			float maxZ = minZ;
 			// The fill colour is the lightmap pixel under the first vertex, so that vertex should
 			// sit on unshadowed ground.
-			Color color = texture.GetPixel(Mathf.RoundToInt((x_ - tpos.x) * ws), Mathf.RoundToInt((y_ - tpos.z) * hs));
-			for (int sss = 1;sss < poly.Length;sss++)
+			Color color = texture.GetPixel(Mathf.RoundToInt((minX - tpos.x) * ws), Mathf.RoundToInt((minZ - tpos.z) * hs));
+			for (int v = 1;v < poly.Length;v++)
 			{
-				var x__ = poly[sss].x;
-				if (x_ > x__)
-					x_ = x__;
-				if (_x < x__)
-					_x = x__;
-				x__ = poly[sss].z;
-				if (y_ > x__)
-					y_ = x__;
-				if (_y < x__)
-					_y = x__;
+				var coord = poly[v].x;
+				if (minX > coord)
+					minX = coord;
+				if (maxX < coord)
+					maxX = coord;
+				coord = poly[v].z;
+				if (minZ > coord)
+					minZ = coord;
+				if (maxZ < coord)
+					maxZ = coord;
 			}
-			_x = Mathf.RoundToInt((_x - tpos.x) * ws);
-			_y = Mathf.RoundToInt((_y - tpos.z) * hs);
-			for (int t = Mathf.RoundToInt((y_ - tpos.z) * hs);t < _y;t++)
+			maxX = Mathf.RoundToInt((maxX - tpos.x) * ws);
+			maxZ = Mathf.RoundToInt((maxZ - tpos.z) * hs);
+			for (int py = Mathf.RoundToInt((minZ - tpos.z) * hs);py < maxZ;py++)
 			{
-				for (int j = Mathf.RoundToInt((x_ - tpos.x) * ws);j < _x;j++)
+				for (int px = Mathf.RoundToInt((minX - tpos.x) * ws);px < maxX;px++)
 				{
-					if (Pnpoly(ref poly,j / ws + tpos.x,t / hs + tpos.z))
+					if (Pnpoly(ref poly,px / ws + tpos.x,py / hs + tpos.z))
 					{
-						texture.SetPixel(j, t, color);
+						texture.SetPixel(px, py, color);
 					}
 				}
 			}
@@ -162,7 +162,7 @@ public class ManageShadowOnTerrain : MonoBehaviour {
 		// Lightmap changes take effect only when the array is assigned back to LightmapSettings.
 		lightmaps[terrain.lightmapIndex].lightmapColor=texture;
 		LightmapSettings.lightmaps = lightmaps;
-		waitc2 = null;
+		removeShadowsRoutine = null;
 	}
 
 	public static void RemoveShadow(Vector3[] poly)
@@ -173,8 +173,8 @@ public class ManageShadowOnTerrain : MonoBehaviour {
 		// Polygons are queued and processed together after a delay, so several removals cost one
 		// texture Apply.
 		instance.PolyChecks.Add(poly);
-		if (instance.waitc2 == null)
-			instance.waitc2 = instance.StartCoroutine(instance.Wait2());
+		if (instance.removeShadowsRoutine == null)
+			instance.removeShadowsRoutine = instance.StartCoroutine(instance.RemoveShadows());
 	}
 	public void FillTrees(){
 		repairTrees=FindObjectsOfType<TreeScript>();
@@ -189,17 +189,17 @@ public class ManageShadowOnTerrain : MonoBehaviour {
 		TerrainData tdata=terrain.terrainData;
 		TreeInstance[] treeInstances=tdata.treeInstances;
 		Vector3 terrainsize = terrain.terrainData.size;
-		for (int x = 0; x < tdata.treeInstanceCount; x++) {
-			for (int y=0;y<repairTrees.Length;y++)
+		for (int i = 0; i < tdata.treeInstanceCount; i++) {
+			for (int j=0;j<repairTrees.Length;j++)
 			{
-				if (repairTrees[y].id==x)
+				if (repairTrees[j].id==i)
 				{
-					Vector3 pos=repairTrees[y].transform.position;
+					Vector3 pos=repairTrees[j].transform.position;
 					pos-=terrain.GetPosition();
 					pos.x/= terrainsize.x;
 					pos.y/= terrainsize.y;
 					pos.z/= terrainsize.z;
-					treeInstances[x].position =pos;
+					treeInstances[i].position =pos;
 					break;
 				}
 			}
