@@ -68,7 +68,7 @@ public class MenuScript: MonoBehaviour {
         // copied into SaveSystem. Deleting the PlayerPrefs key makes this run once.
         if (PlayerPrefs.HasKey("StartTime"))
         {
-            string[] conv1 = { "noads",
+            string[] intKeys = { "noads",
                                "char0",
                                "char1",
                                "char2",
@@ -123,20 +123,20 @@ public class MenuScript: MonoBehaviour {
                                "Share",
                                "Character"
                                 };
-            string[] conv2 = { "StartTime" };
+            string[] stringKeys = { "StartTime" };
 
-            for (int i = 0; i < conv1.Length; i++)
+            for (int i = 0; i < intKeys.Length; i++)
             {
-                if (PlayerPrefs.HasKey(conv1[i]))
+                if (PlayerPrefs.HasKey(intKeys[i]))
                 {
-                    SaveSystem.SetInt(conv1[i], PlayerPrefs.GetInt(conv1[i]));
+                    SaveSystem.SetInt(intKeys[i], PlayerPrefs.GetInt(intKeys[i]));
                 }
             }
-            for (int i = 0; i < conv2.Length; i++)
+            for (int i = 0; i < stringKeys.Length; i++)
             {
-                if (PlayerPrefs.HasKey(conv2[i]))
+                if (PlayerPrefs.HasKey(stringKeys[i]))
                 {
-                    SaveSystem.SetString(conv2[i], PlayerPrefs.GetString(conv2[i]));
+                    SaveSystem.SetString(stringKeys[i], PlayerPrefs.GetString(stringKeys[i]));
                 }
             }
             PlayerPrefs.DeleteKey("StartTime");
@@ -158,16 +158,16 @@ public class MenuScript: MonoBehaviour {
         System.DateTime oldDate = System.DateTime.ParseExact(SaveSystem.GetString("StartTime"), "O", CultureInfo.InvariantCulture);
         System.DateTime newDate = System.DateTime.Now;
         // debugTime shifts the clock by that many hours, to test the daily reward.
-        newDate= newDate.AddHours(System.TimeSpan.FromHours(debugTime).TotalHours);
+        newDate= newDate.AddHours(debugTime);
         System.TimeSpan difference = newDate - oldDate;
         Debug.Log(" Last claim was " + (long)difference.TotalHours + " hours ago.");
 
 
         // Whole days since the last claim, with Abs so a clock set back still counts. 50 hours
         // gives 2, but only one Daily step is granted.
-        int tt = (int)(System.Math.Abs(difference.TotalHours) / 24);
-        Debug.LogError("keramia " + tt);
-        if (tt >= 1)
+        int days = (int)(System.Math.Abs(difference.TotalHours) / 24);
+        Debug.LogError("keramia " + days);
+        if (days >= 1)
         {
             SaveSystem.SetInt("Daily", SaveSystem.GetInt("Daily") + 1);
             // The clock resets to midnight today, so the next reward is due the next day, whatever
@@ -278,17 +278,17 @@ public class MenuScript: MonoBehaviour {
             UnityAds.ShowDefaultAd();
         }
 
-        var l = SaveSystem.GetInt("wam");
-        if (l > 0)
+        var amount = SaveSystem.GetInt("wam");
+        if (amount > 0)
         {
-            MoneyPanelScript.AddMoney(l, 0);
+            MoneyPanelScript.AddMoney(amount, 0);
             SaveSystem.SetInt("wam", 0);
         }
         yield return new WaitForSeconds(1);
-        l = SaveSystem.GetInt("wax");
-        if (l > 0)
+        amount = SaveSystem.GetInt("wax");
+        if (amount > 0)
         {
-            MoneyPanelScript.AddXp(l, 0);
+            MoneyPanelScript.AddXp(amount, 0);
             SaveSystem.SetInt("wax", 0);
         }
     }
@@ -476,7 +476,7 @@ public class MenuScript: MonoBehaviour {
             Destroy(CurrentCharacter);
         }
         // CharacterPrefabs must hold an entry for every stored character index, or this throws.
-        CurrentCharacter = Instantiate(CharacterPrefabs[Index]) as GameObject;
+        CurrentCharacter = Instantiate(CharacterPrefabs[Index]);
     }
 	public void ChangeCharacter(int Index){
         SaveSystem.SetInt("Character", Index);
