@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class MenuItemG : MonoBehaviour {
 	public int index;
 	public bool SelectItem = false;
-	private int sid;
+	private int itemId;
 	static WeaponItems weaponItems;
 	public Image ItemImage;
 	public Color notExistColor;
@@ -15,11 +15,11 @@ public class MenuItemG : MonoBehaviour {
 	public bool Exist = true;
 	public void Set(int id)
 	{
-		sid = id;
+		itemId = id;
 		// -1 is the empty slot. It uses the first background and hides the weapon sprite.
 		if (id == -1)
 		{
-			itembg.GetComponent<Image>().sprite = weaponItems.ItemBgs[0];
+			itembg.sprite = weaponItems.ItemBgs[0];
 			itemsprite.gameObject.SetActive(false);
 			ButtonText.text = "Empty";
 		}
@@ -29,14 +29,14 @@ public class MenuItemG : MonoBehaviour {
 			// stays tinted.
 			if (!Exist)
 				ItemImage.color = notExistColor;
-			Item _item = weaponItems.Items[id];
+			Item item = weaponItems.Items[id];
 			itembg.sprite=weaponItems.GetItemBG(id);
 			itemsprite.gameObject.SetActive(true);
 			itemsprite.sprite = weaponItems.GetItemSprite(id);
-			ButtonText.text = _item.replacedName;
+			ButtonText.text = item.replacedName;
 			if (SelectItem)
 			{
-				string str=_item.rarity;
+				string str=item.rarity;
 				// Rarity names are shown as quality words. Unknown rarities are shown unchanged.
 				switch (str)
 				{
@@ -57,7 +57,7 @@ public class MenuItemG : MonoBehaviour {
 						break;
 				}
 				ButtonText2.text = str;
-				ButtonText3.text = "Damage: " + _item.damage;
+				ButtonText3.text = "Damage: " + item.damage;
 			}
 		}
 	}
@@ -71,12 +71,11 @@ public class MenuItemG : MonoBehaviour {
 		if (!SelectItem)
 		{
 			// A missing inventory slot reads as -1, which shows the empty state.
-			int _id = PlayerPrefs.GetInt("inventory" + index, -1);
-			Set(_id);
+			Set(PlayerPrefs.GetInt("inventory" + index, -1));
 		}
 	}
 	public void Select()
 	{
-		WeaponDetails.Show(sid, Exist);
+		WeaponDetails.Show(itemId, Exist);
 	}
 }
