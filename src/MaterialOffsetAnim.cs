@@ -4,7 +4,7 @@ public class MaterialOffsetAnim : MonoBehaviour {
 	private Material material;
 	public float AddOffsetX=0.1f;
 	public float repeat=100;
-	Vector2 v =new Vector2(0,0);
+	Vector2 offset =new Vector2(0,0);
 
 	// Use this for initialization
 	void Start () {
@@ -17,7 +17,7 @@ public class MaterialOffsetAnim : MonoBehaviour {
 	void Update () {
 		// Modulo keeps the offset in [0, repeat) so float precision does not drift over long
 		// sessions.
-		v.x=(AddOffsetX*Time.deltaTime+v.x)%repeat;
-		material.SetTextureOffset("_MainTex", v);
+		offset.x=(AddOffsetX*Time.deltaTime+offset.x)%repeat;
+		material.SetTextureOffset("_MainTex", offset);
 	}
 }
