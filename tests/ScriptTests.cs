@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of JOBS.md, through the scene that the host loads.
-public class JobTests : GameTest
+// One test for each thing the scripts do, through the scene that the host loads.
+public class ScriptTests : GameTest
 {
 	[Fact]
 	public void OldSaveIsCarriedOverAndWritten()
